@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+using UniRx;
+using UniRx.Triggers;
+
+public class ResetObjectPosition : MonoBehaviour
+{
+    private Vector3 startPos;
+    private Quaternion startRot;
+
+    void Start()
+    {
+        Observable.Timer(TimeSpan.FromSeconds(7.0f))
+            .Subscribe(_ =>
+            {
+                startPos = transform.position;
+                startRot = transform.rotation;
+            }).AddTo(this);
+    }
+
+    public void ResetObj()
+    {
+        transform.position = startPos;
+        transform.rotation = startRot;
+    }
+}
