@@ -227,8 +227,8 @@ public class Game : MonoBehaviour
             var hasPrice = (db.itemCostList[i] > 0);
             // The lock icon appears only on locked items with no positive price, which means
             // ad-only (-1) or zero-cost items.
-            if (btnChooseList[i].transform.findChildObj("lock")) btnChooseList[i].transform.findChildObj("lock").SetActive(isLock && !hasPrice);
-            if (btnChooseList[i].transform.findChildObj("select")) btnChooseList[i].transform.findChildObj("select").SetActive(choose == i);
+            if (IxbeVel.findChildObj(btnChooseList[i].transform, "lock")) IxbeVel.findChildObj(btnChooseList[i].transform, "lock").SetActive(isLock && !hasPrice);
+            if (IxbeVel.findChildObj(btnChooseList[i].transform, "select")) IxbeVel.findChildObj(btnChooseList[i].transform, "select").SetActive(choose == i);
         }
     }
 

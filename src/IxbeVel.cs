@@ -105,7 +105,7 @@ public class IxbeVel : MonoBehaviour {
 		}
     }
     //Спавним объект с заданными позицией и масштабом
-    public static GameObject spawnObj(GameObject obj, Transform parent, Vector3 pos, Vector3 scale, bool isLocal)
+    public static GameObject spawnObj(GameObject obj, Transform parent, Vector3 pos, Vector3 scale, bool isLocal = false)
     {
         var newObj = Instantiate(obj, parent);
         newObj.transform.localScale = scale;
@@ -122,7 +122,7 @@ public class IxbeVel : MonoBehaviour {
     }
 
     //Спавним объект
-    public static GameObject spawnObj(GameObject obj, Transform parent)
+    public static GameObject spawnObj(GameObject obj, Transform parent = null)
     {
         var newObj = Instantiate(obj, parent);
         newObj.transform.localScale = Vector3.one;
