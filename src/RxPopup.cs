@@ -105,6 +105,20 @@ public class RxPopup : MonoBehaviour
 		VSound.Click();
         gameObject.SetActive(false);
     }
+
+	public void OnOkPopupButton()
+	{
+		VSound.Click();
+		// Coin offers are confirmed at once; ad offers play a rewarded ad and pass on its result.
+		if (typePopup == 2 || typePopup == 4 || typePopup == 5)
+		{
+			isPressedOkBtn.Value = true;
+		}
+		else
+		{
+			Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = r => getResult.OnNext(r) });
+		}
+	}
     
     void show_add_test()
     {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -125,6 +126,9 @@ namespace UnityEngine
     public static class Resources
     {
         public static T GetBuiltinResource<T>(string path) where T : Object, new() => new T { name = path };
+        // Every object of the type, inactive ones and prefabs included.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => typeof(T) == typeof(GameObject)
+            ? Host.objects.Cast<T>().ToArray() : Host.objects.SelectMany(g => g.components.OfType<T>()).ToArray();
     }
 }
 
