@@ -306,7 +306,7 @@ public static class Scenes
 
     static void Sound()
     {
-        var sound = Make("Sound", null).AddComponent<VSound>();
+        var sound = Make("Sounds", null).AddComponent<VSound>();
         foreach (var clip in ClipNames) sound.clips.Add(AudioClip.Create(clip, 44100, 1, 44100, false));
     }
 

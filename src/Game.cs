@@ -77,14 +77,14 @@ public class Game : MonoBehaviour
                     }
                 }).AddTo(cd);
             })
-            .AddTo(cd);
+            .AddTo(this);
 
         imageForCtrl.OnPointerUpAsObservable()
         .Subscribe(_ =>
         {
             cd.Clear();
         })
-        .AddTo(cd);
+        .AddTo(this);
 
         }
         //cheat//////
@@ -128,7 +128,7 @@ public class Game : MonoBehaviour
             {
                 rxPopup.init(3, 0, 0, 0);
                 // Only a finished ad unlocks the item. Skipped or failed results are filtered out.
-                rxPopup.getResult.Take(1).Select(r => r == ShowResult.Finished).Subscribe(_ =>
+                rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(_ =>
                 {
                     dataSave.itemLockList[num] = false;
                     RxPopupClose();  
@@ -155,7 +155,7 @@ public class Game : MonoBehaviour
                     // The player can't afford the item, so the popup offers an ad that grants
                     // coinForAds coins. The item stays locked.
                     rxPopup.init(1, db.coinForAds, COIN.Value, db.itemCostList[num]);
-                    rxPopup.getResult.Take(1).Select(r => r == ShowResult.Finished).Subscribe(_ =>
+                    rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(_ =>
                     {
                         COIN.Value += db.coinForAds;
                         dataSave.coin = COIN.Value;
@@ -297,7 +297,7 @@ public class Game : MonoBehaviour
         VSound.Click();
         adsDisposible.Clear();
         rxPopup.init(0, db.coinForAds, 0, 0);
-        rxPopup.getResult.Take(1).Select(r => r == ShowResult.Finished).Subscribe(_ =>
+        rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(_ =>
         {
             COIN.Value += db.coinForAds;
             dataSave.coin = COIN.Value;
@@ -357,9 +357,9 @@ public class Game : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape) && !isLoadScene)
         {
-            // On the main screen Escape quits. On the other screens it goes back, but only once
-            // any transition has finished.
-            if (screenCanvasGroup[0].gameObject.activeSelf)
+            // On the main screen Escape quits. On the other screens it goes back. Either way only
+            // once any transition has finished.
+            if (screenCanvasGroup[0].gameObject.activeSelf && screenCanvasGroup[0].interactable)
             {
                 Application.Quit();
             }

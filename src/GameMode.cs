@@ -98,7 +98,7 @@ public class GameMode : MonoBehaviour {
 			{
 				rxPopup.init(carController.rcc.fuel.Value > 0? 1 : 6, Garage.coinForAds, curCoin.Value, needMoney);
 				// A finished ad grants the reward and pays for the refill in a single step.
-				rxPopup.getResult.Take(1).Select(r => r == ShowResult.Finished).Subscribe(__ =>
+				rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(__ =>
 				{
 					curCoin.Value += Garage.coinForAds;
 					curCoin.Value -= needMoney;
@@ -191,7 +191,7 @@ public class GameMode : MonoBehaviour {
 		VSound.Click();
 		adsDisposible.Clear();
 		rxPopup.init(0, Garage.coinForAds, 0, 0);
-		rxPopup.getResult.Take(1).Select(r => r == ShowResult.Finished).Subscribe(_ =>
+		rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(_ =>
 		{
 			curCoin.Value += Garage.coinForAds;
 			ds.coin = curCoin.Value;
