@@ -93,8 +93,7 @@ public class CityData : MonoBehaviour
         // Only free points over 200 units from the player qualify, so coins never appear in view
         // next to the car.
         List<CityObj> targetObjList = cityObjList.FindAll (x => x.objName == "coin" && x.targetObj == null && Vector3.Distance (playerTrans.position, x.obj.transform.position) > 200);
-        // With exactly one candidate no coin is placed; at least two are required.
-        if (targetObjList.Count <= 1) { // Если нет объектов по условия
+        if (targetObjList.Count < 1) { // Если нет объектов по условия
             return;
         }
         if (maxCoinInCity <= coins.Count (x => x.activeSelf)) { // Если объектов больше допустимого размера

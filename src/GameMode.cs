@@ -132,7 +132,7 @@ public class GameMode : MonoBehaviour {
 		Vector3 rot = mapCamTrans.localRotation.eulerAngles;
 		Observable.EveryLateUpdate().Subscribe(_ =>
 		{
-			mapCamTrans.localEulerAngles = new Vector3(rot.x,mapCamTrans.localEulerAngles.z,rot.z);
+			mapCamTrans.localEulerAngles = new Vector3(rot.x,mapCamTrans.localEulerAngles.y,rot.z);
 		}).AddTo(dis);
 	}
 
