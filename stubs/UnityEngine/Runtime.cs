@@ -18,7 +18,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, Backspace, Return, Escape, Space }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
@@ -35,7 +35,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void LogWarning(object message) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
         public static void LogException(Exception e) => Write(e, LogType.Exception);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
@@ -110,8 +109,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
         public static int sleepTimeout { get; set; }
     }
 

@@ -89,7 +89,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
