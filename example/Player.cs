@@ -15,6 +15,8 @@ public static class Player
 
     public static void Start()
     {
+        // The engine runs scripts under the invariant culture, whatever the system language.
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Scenes.Register();
         Host.LoadScene("Menu");
         Frames(1);
