@@ -59,7 +59,6 @@ namespace UniRx
             observer.OnNext(value);
             return Disposable.Create(() => observers.Remove(observer));
         }
-        public override string ToString() => value?.ToString();
     }
 
     [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int v) : base(v) { } }
