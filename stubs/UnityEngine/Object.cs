@@ -20,7 +20,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => o is Object u ? this == u : o is null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         public static void Destroy(Object obj) { if (!IsNull(obj)) Host.Destroy(obj); }
         public static void DontDestroyOnLoad(Object obj) => Host.Root(obj).dontDestroyOnLoad = true;
@@ -49,7 +48,6 @@ namespace UnityEngine
             transform = AddComponent<RectTransform>();
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => Host.SetActive(this, value);

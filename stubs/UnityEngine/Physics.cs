@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         public Rigidbody attachedRigidbody
         {
             get { for (var t = transform; t != null; t = t.parent) { var r = t.GetComponent<Rigidbody>(); if (r) return r; } return null; }
@@ -50,7 +49,7 @@ namespace UnityEngine
         static HashSet<(BoxCollider, BoxCollider)> touching = new HashSet<(BoxCollider, BoxCollider)>();
 
         static List<BoxCollider> Active() => Host.objects.Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<BoxCollider>()).Where(c => c.enabled && !c.destroyed).ToList();
+            .SelectMany(g => g.components.OfType<BoxCollider>()).Where(c => !c.destroyed).ToList();
 
         // The nearest box the ray enters within maxDistance (a ray that starts inside a box does
         // not hit it), triggers included, on the layers of layerMask.

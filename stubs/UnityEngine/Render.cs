@@ -40,7 +40,6 @@ namespace UnityEngine
         public Material material
         {
             get { if (instance == null && sharedMaterial != null) sharedMaterial = instance = new Material(sharedMaterial); return instance; }
-            set { sharedMaterial = instance = value; }
         }
     }
 
