@@ -181,7 +181,8 @@ public static class Scenes
         gameMode.mapCamTrans = Make("MapCamera", null, new Vector3(0, 100, 0)).transform;
         gameMode.mapCamTrans.gameObject.AddComponent<Camera>();
         gameMode.mapCamTrans.localEulerAngles = new Vector3(90, 0, 0);
-        gameMode.arrowTrans = Make("Arrow", null, new Vector3(0, 3, 0)).transform;
+        // The arrow rides with the view: in the chase view it stands over the car.
+        gameMode.arrowTrans = Make("Arrow", cameraObj.transform, new Vector3(0, 2, 5.5f)).transform;
 
         var controller = gameMode.carController = Make("CarController", null).AddComponent<CarController>();
         controller.rccCamera = rccCamera;

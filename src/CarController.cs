@@ -68,6 +68,17 @@ public class CarController : MonoBehaviour
             directionBtn.GetComponent<VButtonState>().state.Value = b ? 1 : 0;
             if (b) { VSound.Play("reverse", true); } else { VSound.Stop("reverse", true); }
         }).AddTo(dis);
+        // Pedals and steering
+        gasBtn.OnPointerDownAsObservable().Subscribe(_ => rcc.gasInput = 1).AddTo(dis);
+        gasBtn.OnPointerUpAsObservable().Subscribe(_ => rcc.gasInput = 0).AddTo(dis);
+        brakeBtn.OnPointerDownAsObservable().Subscribe(_ => rcc.brakeInput = 1).AddTo(dis);
+        brakeBtn.OnPointerUpAsObservable().Subscribe(_ => rcc.brakeInput = 0).AddTo(dis);
+        handbrakeBtn.OnPointerDownAsObservable().Subscribe(_ => rcc.handbrakeInput = 1).AddTo(dis);
+        handbrakeBtn.OnPointerUpAsObservable().Subscribe(_ => rcc.handbrakeInput = 0).AddTo(dis);
+        leftBtn.OnPointerDownAsObservable().Subscribe(_ => rcc.steerInput = -1).AddTo(dis);
+        leftBtn.OnPointerUpAsObservable().Subscribe(_ => rcc.steerInput = 0).AddTo(dis);
+        rightBtn.OnPointerDownAsObservable().Subscribe(_ => rcc.steerInput = 1).AddTo(dis);
+        rightBtn.OnPointerUpAsObservable().Subscribe(_ => rcc.steerInput = 0).AddTo(dis);
         // Arrows control
         arrowsBtn.OnClickAsObservable().Subscribe(_ => {
             // Selecting a control mode only sets its own flag to true; turning the others off is
@@ -99,6 +110,10 @@ public class CarController : MonoBehaviour
             engineBtn.GetComponent<VButtonState>().state.Value = b ? 1 : 0;
         }).AddTo(dis);
         // Headlights
+        headlightBtn.OnClickAsObservable().Subscribe(_ => {
+            rcc.headLightsOn.Value = !rcc.headLightsOn.Value;
+            VSound.Click();
+        }).AddTo(dis);
         rcc.headLightsOn.Subscribe(b => {
             headlightBtn.GetComponent<VButtonState>().state.Value = b ? 1 : 0;
         }).AddTo(dis);

@@ -105,6 +105,7 @@ public class GameMode : MonoBehaviour {
 					carController.rcc.fuel.Value = 1f;
 					ds.coin = curCoin.Value;
 					RxPopupClose();
+					carController.rcc.engineRunning.Value = true;
 				}).AddTo(adsDisposible);	
 			}
         }).AddTo(dis);
@@ -156,6 +157,7 @@ public class GameMode : MonoBehaviour {
 		city.Init();
 		botController.Init();
 		carController.rcc.GetComponent<CarColor>().SetColor(Garage.curColorRGB);
+		carController.rcc.GetComponent<CarColor>().SetColorDop(Garage.curColorRGB2);
 	}
 
 	void OnDisable()

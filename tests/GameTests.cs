@@ -22,6 +22,7 @@ public class GameTests
         Assert.Equal("Car2(Clone)", Car.name);
         Assert.Equal(City.startTrans.position, Car.transform.position);
         Assert.Equal(new Color(1, 1, 0), Car.GetComponent<CarColor>().bodyRenderers[0].material.color);
+        Assert.Equal(new Color(0.5f, 0.5f, 0), Car.GetComponent<CarColor>().dopRenderers[0].material.color);
         Assert.Equal(0.6f, Car.fuel.Value);
         Assert.Equal(2, GameMode.gameMode.botController.bots.Count);
         Assert.All(GameMode.gameMode.botController.bots, b => Assert.True(b.carController.speed.Value > 0));
@@ -92,16 +93,17 @@ public class GameTests
     }
 
     [Fact]
-    public void ShortOfCoinsTheRefuelIsPaidByAnAd()
+    public void ShortOfCoinsTheRefuelIsPaidByAnAdAndTheEngineRunsAgain()
     {
         World.Drive(cash: 10);
-        Car.fuel.Value = 0.4f;
-        World.Run("goto zone");
-        int price = (int)(50 * (1 - Car.fuel.Value));
-        Assert.StartsWith("Not enough <b>" + (price - 10) + "</b> coins.", World.Text("Message"));
+        Car.fuel.Value = 0;
+        Assert.StartsWith("The tank is empty. Not enough <b>65</b> coins.", World.Text("Message"));
         World.Run("click OK");
         Assert.Equal(1f, Car.fuel.Value);
-        Assert.Equal(60 - price, Coin);
+        Assert.Equal(10 + 50 - 75, Coin);
+        Assert.True(Car.engineRunning.Value);
+        World.Run("down Gas", "wait 1");
+        Assert.True(Car.speed.Value > 0);
     }
 
     [Fact]
@@ -127,19 +129,33 @@ public class GameTests
     {
         World.Drive();
         var arrow = GameMode.gameMode.arrowTrans;
+        Car.transform.position = new Vector3(-300, 0, -400);
         World.Run("wait 1.2");
         var coin = Coins.Single().transform.position;
-        Assert.True(Vector3.Dot(arrow.forward, (coin - arrow.position).normalized) > 0.99f);
+        Assert.True(Vector3.Dot(arrow.forward, (coin - Car.transform.position).normalized) > 0.99f);
         Car.fuel.Value = 0.2f;
         World.Run("wait 1.2");
-        var zone = World.Find("zone").transform.position;
-        Assert.True(Vector3.Dot(arrow.forward, (zone - arrow.position).normalized) > 0.99f);
+        var station = World.Find("FuelStation1").transform.position;
+        Assert.True(Vector3.Dot(arrow.forward, (station - Car.transform.position).normalized) > 0.99f);
     }
 
     [Fact]
-    public void ControlsFlipTheGearPickOneModeAndShowTheCarsState()
+    public void ControlsDriveTheCarFlipTheGearPickOneModeAndShowTheCarsState()
     {
         World.Drive();
+        World.Run("down Gas", "wait 2");
+        Assert.True(Car.transform.position.z > 5);
+        World.Run("down RightBtn", "wait 0.5", "up RightBtn");
+        float heading = Car.transform.eulerAngles.y;
+        Assert.InRange(heading, 5, 90);
+        World.Run("down LeftBtn", "wait 0.2", "up LeftBtn", "up Gas");
+        Assert.True(Car.transform.eulerAngles.y < heading - 2);
+        foreach (var pedal in new[] { "Brake", "Handbrake" })
+        {
+            float speed = Car.speed.Value;
+            World.Run("down " + pedal, "wait 0.2", "up " + pedal);
+            Assert.True(Car.speed.Value < speed - 8);
+        }
         World.Run("click Direction");
         Assert.True(Car.reverseGear.Value);
         Assert.Equal(1, World.Find("Direction").GetComponent<VButtonState>().state.Value);
@@ -152,8 +168,10 @@ public class GameTests
         Assert.Equal(new[] { 0, 1, 0 }, new[] { "Arrows", "Steering", "Accelerometer" }.Select(n => World.Find(n).GetComponent<VButtonState>().state.Value));
         World.Run("click Accelerometer");
         Assert.False(Car.steeringWheelControl.Value);
-        Car.headLightsOn.Value = true;
+        World.Run("click Headlight");
         Assert.Equal(1, World.Find("Headlight").GetComponent<VButtonState>().state.Value);
+        World.Run("click Headlight");
+        Assert.False(Car.headLightsOn.Value);
         Assert.Equal(1, World.Find("Engine").GetComponent<VButtonState>().state.Value);
         Car.fuel.Value = 0.25f;
         Assert.Equal(0.25f, World.Find("FuelGauge").GetComponent<Image>().fillAmount);
@@ -168,8 +186,7 @@ public class GameTests
         Assert.Equal("CamDriver", camera.transform.parent.name);
         Assert.False(camera.GetComponent<RCCCarCamera>().enabled);
         Assert.Equal("SkyDriver", camera.GetComponent<Skybox>().material.name);
-        Car.gasInput = 1;
-        World.Run("wait 2");
+        World.Run("down Gas", "wait 2");
         Assert.NotEqual(120f, World.Find("speedArrow").transform.localEulerAngles.z, 1);
         Assert.NotEqual(120f, World.Find("rpmArrow").transform.localEulerAngles.z, 1);
         World.Run("click CameraBtn", "click CameraBtn");

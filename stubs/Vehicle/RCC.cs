@@ -1,7 +1,7 @@
 // Stand-in for the vehicle-physics asset (RCCCarControllerV2, RCCCarCamera, RCCAIBrakeZone), with
 // plain kinematics instead of wheel physics: each physics step moves the car from its gas, brake,
-// steer and gear inputs, with the speed in km/h capped at maxspeed; the fuel falls with the
-// distance covered while the engine runs (AI cars run without fuel) and at 0 the engine stops.
+// handbrake, steer and gear inputs, with the speed in km/h capped at maxspeed; the fuel falls with
+// the distance covered while the engine runs (AI cars run without fuel) and at 0 the engine stops.
 using UniRx;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ public class RCCCarControllerV2 : MonoBehaviour
     public BoolReactiveProperty arrowControl = new BoolReactiveProperty(true);
     public BoolReactiveProperty steeringWheelControl, useAccelerometerForSteer;
     public float maxspeed = 120f, maxEngineRPM = 7000f, minEngineRPM = 1000f;
-    public float gasInput, brakeInput, steerInput;
+    public float gasInput, brakeInput, handbrakeInput, steerInput;
     public bool AIController, canEngineStall = true, autoReverse, canControl = true, changingGear;
     public WheelCollider FrontLeftWheelCollider;
     Vector3 lastPosition;
@@ -39,7 +39,7 @@ public class RCCCarControllerV2 : MonoBehaviour
         if (engineRunning.Value && !AIController)
             fuel.Value = Mathf.Max(0f, fuel.Value - Vector3.Distance(transform.position, lastPosition) * FuelPerMetre);
         float gas = canControl && engineRunning.Value ? gasInput : 0f;
-        float v = Mathf.Clamp(speed.Value + (gas * Acceleration - brakeInput * Braking - Drag) * dt, 0f, maxspeed);
+        float v = Mathf.Clamp(speed.Value + (gas * Acceleration - (brakeInput + handbrakeInput) * Braking - Drag) * dt, 0f, maxspeed);
         float direction = reverseGear.Value ? -1f : 1f;
         transform.Rotate(new Vector3(0, steerInput * SteerRate * Mathf.Clamp01(v / 10f) * direction * dt, 0), Space.World);
         var velocity = transform.forward * (direction * v / 3.6f);
