@@ -55,8 +55,7 @@ public class Garage : MonoBehaviour
 
 	void OnEnable()
 	{
-		// A fresh container on every enable, because OnDisable clears it; the button and pointer
-		// subscriptions below are not added to it.
+		// A fresh container on every enable, because OnDisable clears it.
 		dis = new CompositeDisposable();
 		coinForAds = game.db.coinForAds;
 
@@ -88,7 +87,7 @@ public class Garage : MonoBehaviour
 		{
 			VSound.Click();
 			ShowLevel(true);
-		});
+		}).AddTo(dis);
 
 		startBtn
 		.OnClickAsObservable()
@@ -96,7 +95,7 @@ public class Garage : MonoBehaviour
 		{
 			loadObj.SetActive(true);
 			LoadScene("Game", loadProgressImage);
-		});
+		}).AddTo(dis);
 
 		backChoose
 		.OnClickAsObservable()
@@ -104,7 +103,7 @@ public class Garage : MonoBehaviour
 		{
 			VSound.Click();
 			ShowLevel(false);
-		});
+		}).AddTo(dis);
 
 		itemBuyCar.GetImage("self").OnPointerDownAsObservable()
 		.Subscribe(__ =>
@@ -159,7 +158,7 @@ public class Garage : MonoBehaviour
 							game.RxPopupClose();
 						}).AddTo(game.adsDisposible);
 			}
-		});
+		}).AddTo(dis);
 
 		for(int i = 0; i < itemColors.Count; i++)
 		{			
@@ -228,7 +227,7 @@ public class Garage : MonoBehaviour
 								}).AddTo(game.adsDisposible);
 					}
 				}				
-			});
+			}).AddTo(dis);
 		}
 
 		// Also fires on subscription with the current value, so the static colours are set before

@@ -49,12 +49,14 @@ public class MenuTests
     }
 
     [Fact]
-    public void EscapeDuringATransitionDoesNothing()
+    public void BackAndEscapeDuringATransitionDoNothing()
     {
         World.Menu();
-        World.Run("click Play", "key Escape", "wait 1");
+        World.Run("click Play", "click Back", "key Escape", "wait 1");
         Assert.False(Host.quitRequested);
-        World.Run("key Escape", "key Escape", "wait 1");
+        Assert.True(World.Active("GarageScreen"));
+        Assert.False(World.Active("MenuScreen"));
+        World.Run("click Back", "key Escape", "wait 1");
         Assert.True(World.Active("MenuScreen"));
         Assert.False(World.Active("GarageScreen"));
         Assert.False(Host.quitRequested);
@@ -178,21 +180,26 @@ public class MenuTests
     }
 
     [Fact]
-    public void NextShowsTheLevelsAndStartLoadsTheGameWhileTheBarFills()
+    public void NextShowsTheLevelsAndStartLoadsTheGameOnceWhileTheBarFills()
     {
-        Levels();
+        World.Menu();
+        World.Run("click Play", "wait 1", "click Back", "wait 1", "click Play", "wait 1", "click Back", "wait 1", "click Play", "wait 1", "click Next");
         Assert.True(World.Active("LevelPanel"));
         Assert.False(World.Active("CarPanel"));
         World.Run("click BackChoose");
         Assert.False(World.Active("LevelPanel"));
         World.Run("click Next");
         var start = World.Find("Start");
-        var output = World.Output();
+        var console = System.Console.Out;
+        var log = new StringWriter();
+        System.Console.SetOut(log);
         UnityEngine.EventSystems.ExecuteEvents.Execute(start, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+        System.Console.SetOut(console);
+        Assert.Equal("LoadSceneAsync: Game" + System.Environment.NewLine, log.ToString());
         Player.Frames(2);
         Assert.True(World.Active("Loading"));
         Assert.Equal(0.3f, World.Find("LoadProgress").GetComponent<Image>().fillAmount, 3);
-        output = World.Output("wait 0.1");
+        var output = World.Output("wait 0.1");
         Assert.Equal("Game", Host.activeScene);
         Assert.NotNull(GameMode.gameMode);
         Assert.Contains("AdMob: interstitial ad shown", output);

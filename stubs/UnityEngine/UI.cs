@@ -52,13 +52,24 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Image image => GetComponent<Image>();
+
+        // Refused below any CanvasGroup that is not interactable, as well as by its own flag.
+        public bool IsInteractable()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group && !group.interactable) return false;
+            }
+            return interactable;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
+        public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && IsInteractable()) onClick.Invoke(); }
     }
 
     public class Slider : Selectable
