@@ -70,7 +70,7 @@ public class Garage : MonoBehaviour
 			  	// Slides the row so page x sits in view; the offset grows linearly, e.g. x = 2
 			  	// moves to twice carsIndentationV3.
 			  	carsTrans.DOLocalMove(carsIndentationV3 * x, 0.5f);
-			  	curColor.Value = game.dataSave.cars[curCar].color;
+			  	curColor.SetValueAndForceNotify(game.dataSave.cars[curCar].color);
 			  	Show();
 			  })
 			  .AddTo(dis);

@@ -79,7 +79,7 @@ public class IxbeVel : MonoBehaviour {
 	{
 		for (int i = 0; i < list.Count; i++)
 		{
-			var rand = Random.Range(0, list.Count);
+			var rand = Random.Range(i, list.Count);
 			var v = list[i];
 			list[i] = list[rand];
 			list[rand] = v;
@@ -98,7 +98,7 @@ public class IxbeVel : MonoBehaviour {
 				return Mathf.Floor(time/60f).ToString("00") +":"+((int)time % 60).ToString("00");
 			case 2:
 				// Adds hundredths, so 125.7 gives "02:05:70".
-				return Mathf.Floor(time / 60f).ToString("00") +":"+ ((int)time % 60).ToString("00")+":"+((time % 1f)*100).ToString("00");
+				return Mathf.Floor(time / 60f).ToString("00") +":"+ ((int)time % 60).ToString("00")+":"+((int)(time * 100) % 100).ToString("00");
 			default:
 				return time.ToString() ;
 			

@@ -348,7 +348,7 @@ public class RCCAICarController : MonoBehaviour {
         //  Raycast dir.
         Vector3 sensorDirection = transform.TransformDirection(new Vector3(0, 0f, 1));
         // Rays start at the height of the front-left wheel collider.
-        Vector3 sensorDirectionOnGround = new Vector3((transform.localPosition.x), carController.FrontLeftWheelCollider.transform.position.y, transform.localPosition.z);
+        Vector3 sensorDirectionOnGround = new Vector3((transform.position.x), carController.FrontLeftWheelCollider.transform.position.y, transform.position.z);
 
         //  Controlling flags for avoiding obstacles while AI is driving.
         bool flagEventCollideLongFront = false, flagEventCollideShortFront = false, flagEventCollideSideRight = false, flagEventCollideSideLeft = false, flagEventCollideShortBack = false, flagEventCollideSideBack = false;

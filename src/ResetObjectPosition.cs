@@ -10,6 +10,8 @@ public class ResetObjectPosition : MonoBehaviour
 
     void Start()
     {
+        startPos = transform.position;
+        startRot = transform.rotation;
         Observable.Timer(TimeSpan.FromSeconds(7.0f))
             .Subscribe(_ =>
             {

@@ -45,6 +45,7 @@ public class VAnimator : MonoBehaviour
 	public void StopAnima()
 	{
 		dis.Clear();
+		image.DOKill();
 	}
 
 	public void PlayAnima()
@@ -66,7 +67,7 @@ public class VAnimator : MonoBehaviour
 						          .Subscribe(__ =>
 							{
 								gameObject.SetActive(false);
-							});
+							}).AddTo(dis);
 						return;
 					}
 				}

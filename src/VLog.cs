@@ -44,7 +44,7 @@ public class VLog : MonoBehaviour
                 canvasGroup.alpha = 1;
                 canvasGroup.interactable = true;
             }
-        });
+        }).AddTo(dis);
         // A slider value from 0 to 1 maps the font size to 15 through 45.
         slider.OnValueChangedAsObservable().Subscribe(x => { text.fontSize = (int)(15 +  30*x); }).AddTo(dis);
         logBtn.OnClickAsObservable().Subscribe(_ => { isShow.Value = !isShow.Value; }).AddTo(dis);

@@ -26,6 +26,7 @@ public class VPad : MonoBehaviour
     /// Old tweens are killed before new ones start, so two moves never fight over the position.
     /// </summary>
     private Tweener showTween, hideTween;// Для управления показом и закрытием
+    private CompositeDisposable dis = new CompositeDisposable();
 
     //при включении объекта на сцене
     public void OnEnableInScene()
@@ -41,7 +42,8 @@ public class VPad : MonoBehaviour
     //Открыть панель
     public void BtnShow(int type)
     {
-        isShow.TakeUntilDisable(this).Subscribe(padRect.gameObject.SetActive);
+        dis.Clear();
+        isShow.TakeUntilDisable(this).Subscribe(padRect.gameObject.SetActive).AddTo(dis);
         VSound.Play("popupOpen");
         // A type of -1 uses the default from the inspector.
         Show(type == -1 ? showType : type);
@@ -92,6 +94,7 @@ public class VPad : MonoBehaviour
                 isShow.Value = false;
                 break;
             case 1://через перемещение за время
+                if(showTween!=null)showTween.Kill();
                 if(hideTween!=null)hideTween.Kill();
                 // The panel stays active until the move ends, so the slide out can be seen.
                 hideTween=padRect.DOAnchorPos(hideV3, timeAnima).OnComplete(() =>

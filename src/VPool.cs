@@ -18,9 +18,9 @@ public class VPool : MonoBehaviour
         VItem.destroyEvent.Subscribe(x=>
         {
             RemoveItem(x);
-        });
+        }).AddTo(this);
         if(timeAutoClearPool>0)
-        Observable.Interval(TimeSpan.FromSeconds(10.00f)).Subscribe(_ => ClearNotUseItemPool());
+        Observable.Interval(TimeSpan.FromSeconds(10.00f)).Subscribe(_ => ClearNotUseItemPool()).AddTo(this);
     }
     //добавляем объект в пул
     static VItem AddItem(Pool pool)
@@ -61,7 +61,10 @@ public class VPool : MonoBehaviour
             }
             return itm;
         }
-        return AddItem(pool);
+        itm = AddItem(pool);
+        itm.gameObject.SetActive(enable);
+        if (!enable) itm.isActive.Value = true;
+        return itm;
     }
     // уничтожение элемента
     public static void RemoveItem(VItem itm, bool isDestroy=true)
@@ -72,7 +75,7 @@ public class VPool : MonoBehaviour
             return;
         }
         pool.items.Remove(itm);
-        Destroy(itm.gameObject);
+        if (isDestroy) Destroy(itm.gameObject);
 
     }
 

@@ -166,7 +166,11 @@ public class MenuTests
         Assert.Equal("frameSelected", World.Find("Color9").GetComponent<VItem>().GetImage("contur").sprite.name);
         Assert.Equal("frameCoins", World.Find("Color2").GetComponent<VItem>().GetImage("contur").sprite.name);
         Assert.Equal("frameAds", World.Find("Color3").GetComponent<VItem>().GetImage("contur").sprite.name);
-        World.Run("click Color4");
+        // The next car has the same colour index saved, but its own colour under that index.
+        Game.instance.db.carsCostList[1].colorCost[8].color = new Color(0, 1, 1);
+        World.Run("click Right");
+        Assert.Equal(new Color(0, 1, 1), global::Garage.curColorRGB);
+        World.Run("click Left", "click Color4");
         Assert.Equal(new Color(1, 1, 0), Paint("GarageCar1"));
         Assert.Equal(Color.white, Paint("GarageCar2"));
         Assert.False(World.Find("Color9").GetComponent<VItem>().GetRect("contur").gameObject.activeSelf);

@@ -104,6 +104,19 @@ public class ToolkitTests
         World.Run("wait 21");
         Assert.Empty(VPool.poolList[0].items);
         Assert.True(a == null);
+
+        // A pool that never clears replaces the destroyed one, whose timer must end with it.
+        Object.Destroy(poolObj);
+        Player.Frames(1);
+        var again = new GameObject("pool");
+        again.SetActive(false);
+        again.AddComponent<VPool>().poolSetupList.Add(new VPool.Pool { name = "items", prefab = prefab, parent = again.transform, items = new List<VItem>() });
+        again.SetActive(true);
+        var hidden = VPool.GetItem("items", false);
+        Assert.False(hidden.gameObject.activeSelf);
+        Assert.NotSame(hidden, VPool.GetItem("items"));
+        World.Run("wait 21");
+        Assert.Contains(hidden, VPool.poolList[0].items);
     }
 
     [Fact]

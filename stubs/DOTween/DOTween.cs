@@ -40,6 +40,7 @@ namespace DG.Tweening
         public Tweener SetRelative() { relative = true; return this; }
         public Tweener OnComplete(Action action) { onComplete = action; return this; }
         public void Kill() => running.Remove(this);
+        internal static int Kill(UnityEngine.Object target) => running.RemoveAll(t => t.target == target);
 
         static void Update()
         {
@@ -60,6 +61,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target) => Tweener.Kill(target);
+
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
             new Tweener(target, duration, rel => { float a = target.alpha, b = rel ? a + endValue : endValue; return f => target.alpha = Mathf.Lerp(a, b, f); });
 

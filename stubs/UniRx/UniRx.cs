@@ -49,9 +49,13 @@ namespace UniRx
             set
             {
                 if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
-                this.value = value;
-                foreach (var o in observers.ToArray()) o.OnNext(value);
+                SetValueAndForceNotify(value);
             }
+        }
+        public void SetValueAndForceNotify(T value)
+        {
+            this.value = value;
+            foreach (var o in observers.ToArray()) o.OnNext(value);
         }
         public IDisposable Subscribe(IObserver<T> observer)
         {
