@@ -348,165 +348,165 @@ public class RCCAICarController : MonoBehaviour {
         //  Raycast dir.
         Vector3 sensorDirection = transform.TransformDirection(new Vector3(0, 0f, 1));
         // Rays start at the height of the front-left wheel collider.
-        Vector3 sensorDirectionOnGround = new Vector3((transform.position.x), carController.FrontLeftWheelCollider.transform.position.y, transform.position.z);
+        Vector3 sensorOrigin = new Vector3((transform.position.x), carController.FrontLeftWheelCollider.transform.position.y, transform.position.z);
 
         //  Controlling flags for avoiding obstacles while AI is driving.
-        bool flagEventCollideLongFront = false, flagEventCollideShortFront = false, flagEventCollideSideRight = false, flagEventCollideSideLeft = false, flagEventCollideShortBack = false, flagEventCollideSideBack = false;
+        bool wideRightHit = false, wideLeftHit = false, tightRightHit = false, tightLeftHit = false, sideRightHit = false, sideLeftHit = false;
         //  Controlling steering factors for avoiding obstacles while AI is driving.
-        float frontSteeringFactorFromShortFront = 0, frontSteeringFactorFromLongFront = 0, frontSteeringFactorFromShortBack = 0, frontSteeringFactorFromLongBack = 0, backSteeringFactorFromSideRight = 0, backSteeringFactorFromSideLeft = 0;
+        float tightRightSteer = 0, wideRightSteer = 0, tightLeftSteer = 0, wideLeftSteer = 0, sideRightSteer = 0, sideLeftSteer = 0;
 
         RaycastHit hit;
 
         //  Debug raycasts.
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(25, transform.up) * sensorDirection * wideRayLength, Color.white);
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-25, transform.up) * sensorDirection * wideRayLength, Color.white);
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(7, transform.up) * sensorDirection * tightRayLength, Color.white);
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-7, transform.up) * sensorDirection * tightRayLength, Color.white);
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(90, transform.up) * sensorDirection * sideRayLength, Color.white);
-        Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-90, transform.up) * sensorDirection * sideRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(25, transform.up) * sensorDirection * wideRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-25, transform.up) * sensorDirection * wideRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(7, transform.up) * sensorDirection * tightRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-7, transform.up) * sensorDirection * tightRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(90, transform.up) * sensorDirection * sideRayLength, Color.white);
+        Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-90, transform.up) * sensorDirection * sideRayLength, Color.white);
 
         //  Raycast on right side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(25, transform.up) * sensorDirection, out hit, wideRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(25, transform.up) * sensorDirection, out hit, wideRayLength, obstacleLayers)) {
             // Trigger hits count as no obstacle.
             if (!hit.collider.isTrigger) {
                 // Hits on this car's own hierarchy are ignored, which leaves the factor at zero.
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(25, transform.up) * sensorDirection * wideRayLength, Color.red);
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(25, transform.up) * sensorDirection * wideRayLength, Color.red);
                     // Closer hits steer harder. With a length of 20, a hit at 5 gives -0.375. The
                     // positive 25° ray points right, so its factor is negative, steering left.
-                    frontSteeringFactorFromLongFront = Mathf.Lerp(-.5f, 0f, hit.distance / wideRayLength);
-                    flagEventCollideLongFront = true;
+                    wideRightSteer = Mathf.Lerp(-.5f, 0f, hit.distance / wideRayLength);
+                    wideRightHit = true;
 
                 }
             } else {
 
-                frontSteeringFactorFromLongFront = 0;
-                flagEventCollideLongFront = false;
+                wideRightSteer = 0;
+                wideRightHit = false;
 
             }
         } else {
 
-            frontSteeringFactorFromLongFront = 0;
-            flagEventCollideLongFront = false;
+            wideRightSteer = 0;
+            wideRightHit = false;
 
         }
         //  Raycast on left side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(-25, transform.up) * sensorDirection, out hit, wideRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(-25, transform.up) * sensorDirection, out hit, wideRayLength, obstacleLayers)) {
             if (!hit.collider.isTrigger) {
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-25, transform.up) * sensorDirection * wideRayLength, Color.red);
-                    frontSteeringFactorFromLongBack = Mathf.Lerp(.5f, 0f, hit.distance / wideRayLength);
-                    flagEventCollideShortFront = true;
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-25, transform.up) * sensorDirection * wideRayLength, Color.red);
+                    wideLeftSteer = Mathf.Lerp(.5f, 0f, hit.distance / wideRayLength);
+                    wideLeftHit = true;
 
                 }
             } else {
 
-                frontSteeringFactorFromLongBack = 0;
-                flagEventCollideShortFront = false;
+                wideLeftSteer = 0;
+                wideLeftHit = false;
 
             }
         } else {
 
-            frontSteeringFactorFromLongBack = 0f;
-            flagEventCollideShortFront = false;
+            wideLeftSteer = 0f;
+            wideLeftHit = false;
 
         }
         //  Front Short Raycast on right side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(7, transform.up) * sensorDirection, out hit, tightRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(7, transform.up) * sensorDirection, out hit, tightRayLength, obstacleLayers)) {
             if (!hit.collider.isTrigger) {
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(7, transform.up) * sensorDirection * tightRayLength, Color.red);
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(7, transform.up) * sensorDirection * tightRayLength, Color.red);
                     // Tight rays weigh up to twice as much as wide ones.
-                    frontSteeringFactorFromShortFront = Mathf.Lerp(-1f, 0f, hit.distance / tightRayLength);
-                    flagEventCollideSideRight = true;
+                    tightRightSteer = Mathf.Lerp(-1f, 0f, hit.distance / tightRayLength);
+                    tightRightHit = true;
 
                 }
             } else {
 
-                frontSteeringFactorFromShortFront = 0;
-                flagEventCollideSideRight = false;
+                tightRightSteer = 0;
+                tightRightHit = false;
 
             }
         } else {
 
-            frontSteeringFactorFromShortFront = 0;
-            flagEventCollideSideRight = false;
+            tightRightSteer = 0;
+            tightRightHit = false;
 
         }
         //  Front Short Raycast on left side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(-7, transform.up) * sensorDirection, out hit, tightRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(-7, transform.up) * sensorDirection, out hit, tightRayLength, obstacleLayers)) {
             if (!hit.collider.isTrigger) {
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-7, transform.up) * sensorDirection * tightRayLength, Color.red);
-                    frontSteeringFactorFromShortBack = Mathf.Lerp(1f, 0f, hit.distance / tightRayLength);
-                    flagEventCollideSideLeft = true;
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-7, transform.up) * sensorDirection * tightRayLength, Color.red);
+                    tightLeftSteer = Mathf.Lerp(1f, 0f, hit.distance / tightRayLength);
+                    tightLeftHit = true;
 
                 }
             } else {
 
-                frontSteeringFactorFromShortBack = 0;
-                flagEventCollideSideLeft = false;
+                tightLeftSteer = 0;
+                tightLeftHit = false;
 
             }
         } else {
 
-            frontSteeringFactorFromShortBack = 0;
-            flagEventCollideSideLeft = false;
+            tightLeftSteer = 0;
+            tightLeftHit = false;
 
         }
         //  Side Raycast on right side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(90, transform.up) * sensorDirection, out hit, sideRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(90, transform.up) * sensorDirection, out hit, sideRayLength, obstacleLayers)) {
             if (!hit.collider.isTrigger) {
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(90, transform.up) * sensorDirection * sideRayLength, Color.red);
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(90, transform.up) * sensorDirection * sideRayLength, Color.red);
                     // Side rays use the short sideRayLength, so they only react to close
                     // neighbours. A hit at 1 of 3 gives about -0.67.
-                    backSteeringFactorFromSideRight = Mathf.Lerp(-1f, 0f, hit.distance / sideRayLength);
-                    flagEventCollideShortBack = true;
+                    sideRightSteer = Mathf.Lerp(-1f, 0f, hit.distance / sideRayLength);
+                    sideRightHit = true;
 
                 }
             } else {
 
-                backSteeringFactorFromSideRight = 0;
-                flagEventCollideShortBack = false;
+                sideRightSteer = 0;
+                sideRightHit = false;
 
             }
         } else {
 
-            backSteeringFactorFromSideRight = 0;
-            flagEventCollideShortBack = false;
+            sideRightSteer = 0;
+            sideRightHit = false;
 
         }
         //  Side Raycast on left side.
-        if (Physics.Raycast(sensorDirectionOnGround, Quaternion.AngleAxis(-90, transform.up) * sensorDirection, out hit, sideRayLength, obstacleLayers)) {
+        if (Physics.Raycast(sensorOrigin, Quaternion.AngleAxis(-90, transform.up) * sensorDirection, out hit, sideRayLength, obstacleLayers)) {
             if (!hit.collider.isTrigger) {
                 if (hit.transform.root != transform) {
 
-                    Debug.DrawRay(sensorDirectionOnGround, Quaternion.AngleAxis(-90, transform.up) * sensorDirection * sideRayLength, Color.red);
-                    backSteeringFactorFromSideLeft = Mathf.Lerp(1f, 0f, hit.distance / sideRayLength);
-                    flagEventCollideSideBack = true;
+                    Debug.DrawRay(sensorOrigin, Quaternion.AngleAxis(-90, transform.up) * sensorDirection * sideRayLength, Color.red);
+                    sideLeftSteer = Mathf.Lerp(1f, 0f, hit.distance / sideRayLength);
+                    sideLeftHit = true;
 
                 }
             } else {
 
-                backSteeringFactorFromSideLeft = 0;
-                flagEventCollideSideBack = false;
+                sideLeftSteer = 0;
+                sideLeftHit = false;
 
             }
         } else {
 
-            backSteeringFactorFromSideLeft = 0;
-            flagEventCollideSideBack = false;
+            sideLeftSteer = 0;
+            sideLeftHit = false;
 
         }
 
         //  Detecting any obstacles.
-        if (flagEventCollideLongFront || flagEventCollideShortFront || flagEventCollideSideRight || flagEventCollideSideLeft || flagEventCollideShortBack || flagEventCollideSideBack) {
+        if (wideRightHit || wideLeftHit || tightRightHit || tightLeftHit || sideRightHit || sideLeftHit) {
             raycasting = true;
         } else {
             raycasting = false;
@@ -516,7 +516,7 @@ public class RCCAICarController : MonoBehaviour {
         if (raycasting) {
             // Right-side rays give negative values and left-side rays positive ones, so obstacles
             // on both sides cancel. The sum spans -2.5 to 2.5 before Navigation clamps it.
-            newInputSteer = frontSteeringFactorFromLongFront + frontSteeringFactorFromShortFront + frontSteeringFactorFromShortBack + frontSteeringFactorFromLongBack + backSteeringFactorFromSideRight + backSteeringFactorFromSideLeft;
+            newInputSteer = wideRightSteer + tightRightSteer + tightLeftSteer + wideLeftSteer + sideRightSteer + sideLeftSteer;
         } else {
 
             newInputSteer = 0;
