@@ -185,10 +185,10 @@ public class CarController : MonoBehaviour
     void SetStart() {
         rccCamera.playerCar = rcc.transform;
         // Получаем компонент arrowCabin
-        GameObject m_IconMap = IxbeVel.findChildObj(rcc.transform, "speedArrow");
-        speedArrow = m_IconMap != null ? m_IconMap.GetComponent<RCCArrowCabin>() : null;
-        m_IconMap = IxbeVel.findChildObj(rcc.transform, "rpmArrow");
-        rpmArrow = m_IconMap != null ? m_IconMap.GetComponent<RCCArrowCabin>() : null;
+        GameObject arrowObj = IxbeVel.findChildObj(rcc.transform, "speedArrow");
+        speedArrow = arrowObj != null ? arrowObj.GetComponent<RCCArrowCabin>() : null;
+        arrowObj = IxbeVel.findChildObj(rcc.transform, "rpmArrow");
+        rpmArrow = arrowObj != null ? arrowObj.GetComponent<RCCArrowCabin>() : null;
     }
 
     void OnDisable()
