@@ -100,77 +100,77 @@ public class VItem : MonoBehaviour {
         // Rebuilds lazily when empty, for the case where a getter runs before Awake.
         if (res.Count == 0) TakeRes();
         // Name match is exact; an unknown name logs and returns null rather than throwing.
-        var rects = res.FirstOrDefault(x => x.nameObject == nameObject);
-        if (rects == null)
+        var childRes = res.FirstOrDefault(x => x.nameObject == nameObject);
+        if (childRes == null)
         {
             Debug.Log("Не найден объект <color=#ff4444><b>"+nameObject+"</b></color>");
             return null;
         }
             
-        if (rects.rect == null)
+        if (childRes.rect == null)
         {
             Debug.Log("Не найден <color=#ffff44>RectTransform</color> у объекта <color=#ff4444><b>"+nameObject+"</b></color>");
             return null;
         }
 
-        return rects.rect;
+        return childRes.rect;
     }
 
     public Image GetImage(string nameObject = "self")
     {
         if (res.Count == 0) TakeRes();
-        var rects = res.FirstOrDefault(x => x.nameObject == nameObject);
-        if (rects == null)
+        var childRes = res.FirstOrDefault(x => x.nameObject == nameObject);
+        if (childRes == null)
         {
             Debug.Log("Не найден объект <color=#ff4444><b>" + nameObject + "</b></color>");
             return null;
         }
 
-        if (rects.image == null)
+        if (childRes.image == null)
         {
             Debug.Log("Не найден <color=#ffff44>Image</color> у объекта <color=#ff4444><b>" + nameObject + "</b></color>");
             return null;
         }
 
-        return rects.image;
+        return childRes.image;
     }
 
     public Text GetText(string nameObject = "self")
     {
         if (res.Count == 0) TakeRes();
-        var rects = res.FirstOrDefault(x => x.nameObject == nameObject);
-        if (rects == null)
+        var childRes = res.FirstOrDefault(x => x.nameObject == nameObject);
+        if (childRes == null)
         {
             Debug.Log("Не найден объект <color=#ff4444><b>" + nameObject + "</b></color>");
             return null;
         }
 
-        if (rects.txt == null)
+        if (childRes.txt == null)
         {
             Debug.Log("Не найден <color=#ffff44>Text</color> у объекта <color=#ff4444><b>"+nameObject+"</b></color>");
             return null;
         }
 
-        return rects.txt;
+        return childRes.txt;
     }
 
     public Button GetBtn(string nameObject = "self")
     {
         if (res.Count == 0) TakeRes();
-        var rects = res.FirstOrDefault(x => x.nameObject == nameObject);
-        if (rects == null)
+        var childRes = res.FirstOrDefault(x => x.nameObject == nameObject);
+        if (childRes == null)
         {
             Debug.Log("Не найден объект <color=#ff4444><b>" + nameObject + "</b></color>");
             return null;
         }
 
-        if (rects.btn == null)
+        if (childRes.btn == null)
         {
             Debug.Log("Не найден <color=#ffff44>Button</color> у объекта <color=#ff4444><b>" + nameObject + "</b></color>");
             return null;
         }
 
-        return rects.btn;
+        return childRes.btn;
     }
 
     #endregion
