@@ -19,7 +19,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
 		// convert from screen point to widget local space
 		var rt = (RectTransform)transform;
         Vector2 lp;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, sp, eventCamera, out lp);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, sp, eventCamera, out lp);
 		Vector2 p = new Vector2(lp.x + rt.pivot.x * rt.rect.width, lp.y + rt.pivot.y * rt.rect.height);
         Rect spriteRect = _sprite.textureRect;
 		Rect rect = rt.rect;

@@ -76,7 +76,7 @@ public class GameMode : MonoBehaviour {
 			// The price scales with the missing fuel and is clamped to 1..costFuel before the
 			// multiplier. For example, costFuel 50 with fuel 0.4 gives 30, and times 1.5 gives 45.
 			// A full tank still costs 1 × 1.5, which truncates to 1.
-			int needMoney = (int)(Mathf.Clamp((float)costFuel * (1f - carController.rcc.fuel.Value), 1, costFuel) * x);
+			int needMoney = (int)(Mathf.Clamp(costFuel * (1f - carController.rcc.fuel.Value), 1, costFuel) * x);
 			adsDisposible.Clear();
 			// The game is paused while the fuel popup is open.
 			Time.timeScale = 0;

@@ -16,12 +16,10 @@ public class VSharedPreferences : MonoBehaviour
     public string getPreferences(string key)
     {
         // The current activity is passed in as the context for the Java side.
-        var result = clazz.CallStatic<string>("getVar", activity, key);
-        return result;
+        return clazz.CallStatic<string>("getVar", activity, key);
     }
     public string getPreferences(string key, string prefsName)
     {
-        var result = clazz.CallStatic<string>("getPrefs", activity, key, prefsName);
-        return result;
+        return clazz.CallStatic<string>("getPrefs", activity, key, prefsName);
     }
 }
